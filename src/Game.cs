@@ -478,6 +478,7 @@ public class Game : Singleton<Game>
         //key checks
         for (int i = 0; i < 3; i++)
             UpdateKeys(i);
+        UpdateTargeting();
 
         if (m_screamsCooldown > 0 && m_screamsHandle != null)
         {
