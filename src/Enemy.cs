@@ -143,7 +143,7 @@ public class Enemy : MonoBehaviour
                 transform.position = position;
             }
         }
-        else
+        else if (!dead)
         {
             //attack
             if (m_timeTillNextAttack > 0)
