@@ -77,7 +77,8 @@ public static class Host
 
 	static string F(float value)
 	{
-		return value.ToString("0.##", CultureInfo.InvariantCulture);
+		// Adding 0 turns a rounded -0 into 0.
+		return (Math.Round(value, 2) + 0).ToString("0.##", CultureInfo.InvariantCulture);
 	}
 
 	static string Red(TextMesh text)

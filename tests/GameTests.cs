@@ -151,7 +151,7 @@ public class GameTests
 		}
 		Assert.InRange(moved, 0.05f, 1f);
 		Host.Run(1f);
-		Assert.Matches("camera=-?0,-?0 ", Host.Status());
+		Assert.Contains("camera=0,0 ", Host.Status());
 	}
 
 	[Fact]

@@ -26,12 +26,13 @@ namespace UnityEngine
 			Copy(original as GameObject ?? ((Component)(Object)original).gameObject, map);
 			// Fields are copied as they are, but references into the copied hierarchy lead to their copies.
 			foreach (var pair in map)
-				for (Type t = pair.Key.GetType(); pair.Key is Component && !(pair.Key is Transform) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
-					foreach (FieldInfo field in t.GetFields(PlayerLoop.FLAGS | BindingFlags.DeclaredOnly))
-					{
-						object value = field.GetValue(pair.Key);
-						field.SetValue(pair.Value, value is Object o && map.TryGetValue(o, out Object copy) ? copy : value);
-					}
+				if (pair.Key is Component && !(pair.Key is Transform))
+					for (Type t = pair.Key.GetType(); t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
+						foreach (FieldInfo field in t.GetFields(PlayerLoop.FLAGS | BindingFlags.DeclaredOnly))
+						{
+							object value = field.GetValue(pair.Key);
+							field.SetValue(pair.Value, value is Object o && map.TryGetValue(o, out Object copy) ? copy : value);
+						}
 			return (T)map[original];
 		}
 
@@ -182,11 +183,17 @@ namespace UnityEngine
 			Time.deltaTime = deltaTime;
 			s_frame++;
 			foreach (MonoBehaviour b in Live())
-				if (!b.m_awake && (b.m_awake = true))
+				if (!b.m_awake)
+				{
+					b.m_awake = true;
 					Call(b, "Awake");
+				}
 			foreach (MonoBehaviour b in Live())
-				if (!b.m_started && (b.m_started = true))
+				if (!b.m_started)
+				{
+					b.m_started = true;
 					Call(b, "Start");
+				}
 			for (s_fixedOwed += deltaTime; s_fixedOwed >= Time.fixedDeltaTime; s_fixedOwed -= Time.fixedDeltaTime)
 				foreach (MonoBehaviour b in Live())
 					Call(b, "FixedUpdate");
