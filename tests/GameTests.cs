@@ -22,6 +22,12 @@ public class GameTests
 			Host.Hold(key, symbol == '•' ? 0.1f : 0.4f);
 	}
 
+	static void RunWhile(Func<string, bool> shown)
+	{
+		while (shown(Host.Status()))
+			Host.Run(Host.FRAME);
+	}
+
 	static string[] Capture(Action action)
 	{
 		TextWriter console = Console.Out;
@@ -84,14 +90,11 @@ public class GameTests
 	{
 		Host.BuildScene();
 		Host.Run(Host.FRAME);
-		while (Host.Status().Contains("bar=200 "))
-			Host.Run(Host.FRAME);
+		RunWhile(status => status.Contains("bar=200 "));
 		Assert.Contains("morale=\"Steady\" bar=160 ", Host.Status());
-		while (Host.Status().Contains("Steady"))
-			Host.Run(Host.FRAME);
+		RunWhile(status => status.Contains("Steady"));
 		Assert.Contains("morale=\"Wavering\" bar=120 gui=top", Host.Status());
-		while (!Host.Status().Contains("gui=defeat"))
-			Host.Run(Host.FRAME);
+		RunWhile(status => !status.Contains("gui=defeat"));
 		Assert.Contains("morale=\"Broken\" bar=0 gui=defeat", Host.Status());
 		// The lose line lasts 1.5 seconds, then two more pass.
 		Host.Run(3.4f);
@@ -105,8 +108,7 @@ public class GameTests
 	{
 		Host.BuildScene();
 		Host.Run(Host.FRAME);
-		while (Host.Status().Contains("bar=200 "))
-			Host.Run(Host.FRAME);
+		RunWhile(status => status.Contains("bar=200 "));
 		Host.Run(1.5f);
 		string bar = Regex.Match(Host.Status(), "bar=\\S+").Value;
 		foreach (Enemy enemy in Enemies)
