@@ -349,7 +349,8 @@ public class Game : Singleton<Game>
         {
             // Switching keys first ends whatever was typed on the old key, so it still fires that
             // key's turret.
-            EndLetter();
+            if (m_currentLetter.Count > 0)
+                EndLetter();
             m_failTimer = 0;
             m_currentKey = key;
             m_keyDownTimer = 0;
@@ -483,9 +484,10 @@ public class Game : Singleton<Game>
         if (m_screamsCooldown > 0 && m_screamsHandle != null)
         {
             m_screamsCooldown -= Time.deltaTime;
-            if (m_screamsCooldown <= 0f && m_screamsHandle.isPlaying)
+            if (m_screamsCooldown <= 0f)
             {
-                m_screamsHandle.Stop();
+                if (m_screamsHandle.isPlaying)
+                    m_screamsHandle.Stop();
                 m_screamsHandle = null;
             }
         }

@@ -25,7 +25,7 @@ public class ScreenShake2D : MonoBehaviour
 			return;
 		}
 
-		m_instance.m_intensityRatio += intensity;
+		m_instance.m_intensityRatio = Mathf.Clamp01( m_instance.m_intensityRatio + intensity );
 	}
 
 	void Awake()
@@ -79,7 +79,7 @@ public class ScreenShake2D : MonoBehaviour
 		}
 
 		m_intensityRatio -= m_falloffSpeed * Time.deltaTime;
-		// Stacked Shake calls are capped at full strength.
+		// The falloff stops at zero; Shake caps stacked calls at full strength.
 		m_intensityRatio = Mathf.Clamp01( m_intensityRatio );
 	}
 

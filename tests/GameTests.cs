@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -54,6 +55,8 @@ public class GameTests
 		Assert.Contains($"letter=\"{enemy.GetNextTargetLetter()}\" ", Host.Status());
 		Assert.Contains("audio: play shot1", audio);
 		Assert.DoesNotContain("audio: play shot0", audio);
+		// The first press, on a key other than the left, has nothing typed before it to end.
+		Assert.DoesNotContain("Fail!", audio);
 		Host.Run(2f);
 		Assert.DoesNotContain(enemy, Enemies);
 		Assert.True(enemy == null);
@@ -108,6 +111,7 @@ public class GameTests
 	{
 		Host.BuildScene();
 		Host.Run(Host.FRAME);
+		((AudioCue)typeof(Game).GetField("m_attackedScreams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<Game>.Get)).m_loop = false;
 		RunWhile(status => status.Contains("bar=200 "));
 		Host.Run(1.5f);
 		string bar = Regex.Match(Host.Status(), "bar=\\S+").Value;
@@ -115,6 +119,9 @@ public class GameTests
 			enemy.ReceiveAttack(1000f);
 		Host.Run(0.9f);
 		Assert.Contains(bar, Host.Status());
+
+		// The scream, a clip that ends by itself here, starts again at the next wave's first hit.
+		Assert.Contains("audio: play screams", Capture(() => RunWhile(status => status.Contains(bar))));
 	}
 
 	[Fact]
@@ -142,6 +149,8 @@ public class GameTests
 	{
 		Host.BuildScene();
 		Host.Run(0.1f);
+		// Two shakes in one frame are capped at full strength.
+		ScreenShake2D.Shake(1f);
 		ScreenShake2D.Shake(1f);
 		float moved = 0f;
 		for (int i = 0; i < 30; i++)
