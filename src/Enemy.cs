@@ -164,8 +164,8 @@ public class Enemy : MonoBehaviour
 
         m_targetString = targetString;
         // Only the first letter is the target; the whole string is still shown on the label.
-        m_nextLetter = m_targetString.ToCharArray()[0];
-        m_textLetter.text = m_targetString.ToString();
+        m_nextLetter = m_targetString[0];
+        m_textLetter.text = m_targetString;
         m_textMorse.text = Game.LetterToMorseString(GetNextTargetLetter());
     }
 

@@ -610,7 +610,7 @@ public class Game : Singleton<Game>
             {
                 // Editor only shortcut: letter keys a to z target by letter and skip the Morse
                 // input.
-                if (Input.GetKeyDown((KeyCode)((int)'a'+i)))
+                if (Input.GetKeyDown((KeyCode)('a'+i)))
                 {
                     Enemy enemy = FindEnemy(LETTER[i]);
                     if ( enemy != null )
