@@ -260,7 +260,7 @@ public class Game : Singleton<Game>
     AudioSource m_screamsHandle;
     float m_screamsCooldown;
 
-    AudioSource m_dialogLoseHandle;
+    AudioSource m_dialogHandle;
     AudioSource m_audioSourceTone;
 
 	bool m_wasKeyDown;
@@ -278,7 +278,7 @@ public class Game : Singleton<Game>
         m_guiVictory.SetActive(true);
         m_guiDefeat.SetActive(false);
         m_guiTop.SetActive(false);
-        m_dialogLoseHandle = SystemAudio.Play(m_dialogWin);
+        m_dialogHandle = SystemAudio.Play(m_dialogWin);
 
         StartCoroutine("GameRestartCoroutine");
     }
@@ -288,7 +288,7 @@ public class Game : Singleton<Game>
         m_gameOver = true;
         m_guiTop.SetActive(false);
         m_guiDefeat.SetActive(true);
-        m_dialogLoseHandle = SystemAudio.Play(m_dialogLose);
+        m_dialogHandle = SystemAudio.Play(m_dialogLose);
 
         StartCoroutine("GameRestartCoroutine");
     }
@@ -696,7 +696,7 @@ public class Game : Singleton<Game>
     {
         // Both endings keep the dialog handle here, so the scene waits for the win or lose line,
         // then two more seconds.
-        while( m_dialogLoseHandle.isPlaying )
+        while( m_dialogHandle.isPlaying )
         {
             yield return new WaitForEndOfFrame();
         }
